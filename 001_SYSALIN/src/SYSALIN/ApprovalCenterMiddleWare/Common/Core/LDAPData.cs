@@ -72,7 +72,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
                 DirectorySearcher Searcher = new DirectorySearcher();
                 string DomainPathString = "";
                 //get the default path for our directory searcher object
-                DomainPathString = Searcher.SearchRoot.Path;
+                DomainPathString = Searcher.SearchRoot?.Path ?? "";
 
                 DirectoryEntry defaultDE = new DirectoryEntry();
                 defaultDE.Path = DomainPathString;
@@ -82,7 +82,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
                 userSearcher.SearchRoot = defaultDE;
 
                 string escapedSearch = EscapeLdapFilterValue(searchString);
-                userSearcher.Filter = "(&(objectClass=user) (|(givenname=" + escapedSearch + "*)(sn=" + escapedSearch + "*)(mail=" + escapedSearch + "*)(cn=" + escapedSearch + ")))";
+                userSearcher.Filter = "(&(objectClass=user)(|(givenname=" + escapedSearch + "*)(sn=" + escapedSearch + "*)(mail=" + escapedSearch + "*)(cn=" + escapedSearch + ")))";
 
                 DirectorySearcher mysearcher = new DirectorySearcher(DE, userSearcher.Filter);
 
