@@ -355,13 +355,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
 
                                     JToken attributesToken = respDetail.Value<JToken>("Attributes");
 
-                                    // A single AppControlData is made per employee and reused for
-                                    // each attribute. Every pass overwrites RequestID and
-                                    // RequestData, so the list holds one item carrying the last
-                                    // attribute's values.
-                                    AppControlData appControlData = new AppControlData();
+                                    // One AppControlData is made per attribute and added to the
+                                    // employee's list, so each pending request is kept.
                                     foreach (JToken attribute in attributesToken.Children().ToArray())
                                     {
+                                        AppControlData appControlData = new AppControlData();
                                         // Value<int> requires RequestID to be numeric; the id is
                                         // then stored as a string.
                                         appControlData.RequestID = Convert.ToString(attribute.Value<int>("RequestID"));
@@ -398,9 +396,9 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                         }
 
                                         appControlData.RequestData = controlDataList;
+                                        lstControlData.Add(appControlData);
                                     }
 
-                                    lstControlData.Add(appControlData);
                                     empRequestData.Attributes = lstControlData;
                                     empRequestDataList.Add(empRequestData);
                                 }
