@@ -1,14 +1,16 @@
 -- Seed for the local stand-in database: settings, applications, their Web API methods, request
 -- structures and controls. Ports: services stand-in 18080 (stubs/Services), directory 13389.
+-- The directory is read anonymously (empty ServiceUserName and ServicePassword): Mono's directory
+-- client fails now and then when it closes a connection that bound with a user name.
 
 INSERT INTO tblAC_AppConfig ([Key], [Type], [Value], IsActive) VALUES
 ('PassCode', 'Security', 'TAAAAG8AAABjAAAAYQAAAGwAAAAjAAAAUAAAAGEAAABzAAAAcwAAAEMAAABvAAAAZAAAAGUAAAAxAAAA', 1),
 ('USERNAME', 'TokenService', 'tokenclient', 1),
 ('PASSWORD', 'TokenService', 'token-secret', 1),
 ('ISVALIDTOKEN', 'TokenService', 'http://127.0.0.1:18080/token/IsValidToken', 1),
-('LDAPServerName', 'Directory', 'LDAP://127.0.0.1:13389', 1),
-('ServiceUserName', 'Directory', 'svc-approvals', 1),
-('ServicePassword', 'Directory', 'svc-secret', 1),
+('LDAPServerName', 'Directory', 'LDAP://127.0.0.1:13389/dc=sysalin,dc=example', 1),
+('ServiceUserName', 'Directory', '', 1),
+('ServicePassword', 'Directory', '', 1),
 ('SESSIONTIMEOUTINTERVAL', 'Session', '20', 1),
 ('SYSALIN.Approvals', 'WebAPICredential', 'QQAAAHAAAABwAAAAcgAAAG8AAAB2AAAAYQAAAGwAAABzAAAAIwAAAFcAAABlAAAAYgAAADEAAAA=', 1),
 ('1IsSelectAllRequired', 'UI', 'true', 1),

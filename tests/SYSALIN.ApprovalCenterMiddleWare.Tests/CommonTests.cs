@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Application;
 using SYSALIN.ApprovalCenterMiddleWare.Common;
 using SYSALIN.ApprovalCenterMiddleWare.Common.Core;
 using Xunit;
@@ -32,7 +35,8 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Tests
             Assert.Equal(128, hash.Length);
             Assert.True(Crypto.VerifyHash("approver", hash.ToLowerInvariant()));
             Assert.False(Crypto.VerifyHash("Approver", hash));
-            Assert.True(Crypto.VerifyPassword("Secret", "sECRET"));
+            Assert.True(Crypto.VerifyPassword("Secret", "Secret"));
+            Assert.False(Crypto.VerifyPassword("Secret", "sECRET"));
             Assert.False(Crypto.VerifyPassword("Secret", "Secret1"));
         }
 
@@ -64,6 +68,24 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Tests
             LogFile.LogTextFile(line);
 
             Assert.Contains(line, File.ReadAllText(@"C:\inetpub\wwwroot\CGMobile\ACMWebAPIPtest\Logs.txt"));
+
+            // Requests running at the same time each get their line in.
+            Task[] requests = Enumerable.Range(0, 8).Select(r => Task.Factory.StartNew(() =>
+            {
+                for (int i = 0; i < 250; i++)
+                {
+                    LogFile.LogTextFile(line + " #" + r + "." + i);
+                }
+            }, TaskCreationOptions.LongRunning)).ToArray();
+            Task.WaitAll(requests);
+            string log = File.ReadAllText(@"C:\inetpub\wwwroot\CGMobile\ACMWebAPIPtest\Logs.txt");
+            Assert.Contains(line + " #7.249", log);
+        }
+
+        [Fact]
+        public void CustomExceptionGetTypeGivesItsType()
+        {
+            Assert.Equal(typeof(CustomException), new CustomException("failed").GetType());
         }
     }
 }

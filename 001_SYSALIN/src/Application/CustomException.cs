@@ -16,7 +16,7 @@ namespace Application
         }
         public CustomException(string message, Exception inner) : base(message, inner) { }
 
-        public new Type GetType() { return Type.GetType("CustomException"); }
+        public new Type GetType() { return Type.GetType("Application.CustomException"); }
         public override string StackTrace
         {
             get

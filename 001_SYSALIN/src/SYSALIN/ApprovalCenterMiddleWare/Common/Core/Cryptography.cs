@@ -27,13 +27,15 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
 
             public Dictionary<String, String> AsymmetricKeys()
             {
-                RSACryptoServiceProvider keyProvider = new RSACryptoServiceProvider();
-                Dictionary<String, String> xmlKeys = new Dictionary<string, string>()
-            {
-                { "PublicKey", keyProvider.ToXmlString(false) },
-                { "PrivateKey", keyProvider.ToXmlString(true) }
-            };
-                return xmlKeys;
+                using (RSACryptoServiceProvider keyProvider = new RSACryptoServiceProvider())
+                {
+                    Dictionary<String, String> xmlKeys = new Dictionary<string, string>()
+                {
+                    { "PublicKey", keyProvider.ToXmlString(false) },
+                    { "PrivateKey", keyProvider.ToXmlString(true) }
+                };
+                    return xmlKeys;
+                }
             }
 
             private String RSAEncrypt(String publicKey, String decryptedData)
@@ -44,7 +46,8 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
                     rsaProvider.FromXmlString(publicKey);
                     byte[] decryptedStream = Encoding.Default.GetBytes(decryptedData);
                     byte[] encryptedStream = rsaProvider.Encrypt(decryptedStream, true);
-                    encrytedData = Encoding.Default.GetString(encryptedStream);
+                    //the cipher bytes are carried as Windows-1252 text, which keeps every byte whatever the host's code page
+                    encrytedData = Encoding.GetEncoding(1252).GetString(encryptedStream);
 
                 }
                 return encrytedData;
@@ -55,7 +58,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
                 using (RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider())
                 {
                     rsaProvider.FromXmlString(privateKey);
-                    byte[] encryptedStream = Encoding.Default.GetBytes(encryptedData);
+                    byte[] encryptedStream = Encoding.GetEncoding(1252).GetBytes(encryptedData);
                     byte[] decryptedStream = rsaProvider.Decrypt(encryptedStream, true);
                     decrytedData = Encoding.Default.GetString(decryptedStream);
 
@@ -100,10 +103,12 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
             #region Hashing
             public String GenerateSHA512String(string inputString)
             {
-                SHA512 sha512 = SHA512Managed.Create();
-                byte[] bytes = Encoding.UTF8.GetBytes(inputString);
-                byte[] hash = sha512.ComputeHash(bytes);
-                return GetStringFromHash(hash);
+                using (SHA512 sha512 = SHA512Managed.Create())
+                {
+                    byte[] bytes = Encoding.UTF8.GetBytes(inputString);
+                    byte[] hash = sha512.ComputeHash(bytes);
+                    return GetStringFromHash(hash);
+                }
             }
             public Boolean VerifyHash(String input, String hash)
             {
@@ -120,7 +125,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
             }
             public Boolean VerifyPassword(String input, String native)
             {
-                StringComparer comparer = StringComparer.OrdinalIgnoreCase;
+                StringComparer comparer = StringComparer.Ordinal;
                 if (comparer.Compare(input, native) == 0)
                 {
                     return true;
@@ -154,13 +159,13 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
             }
             public String EncodeTo64(string toEncode)
             {
-                return Convert.ToBase64String(Encoding.ASCII.GetBytes(toEncode));
+                return Convert.ToBase64String(Encoding.UTF8.GetBytes(toEncode));
             }
 
             public String DecodeFrom64(string encodedData)
             {
                 byte[] encodedDataAsBytes = Convert.FromBase64String(encodedData);
-                return Encoding.ASCII.GetString(encodedDataAsBytes);
+                return Encoding.UTF8.GetString(encodedDataAsBytes);
             }
             #endregion
 
@@ -171,9 +176,10 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
                 byte[] iv;
 
                 byte[] saltBytes = new byte[8];
-                RNGCryptoServiceProvider provider = new RNGCryptoServiceProvider();
-
-                provider.GetNonZeroBytes(saltBytes);
+                using (RNGCryptoServiceProvider provider = new RNGCryptoServiceProvider())
+                {
+                    provider.GetNonZeroBytes(saltBytes);
+                }
 
                 DeriveKeyAndIV(passCode, saltBytes, out key, out iv);
 

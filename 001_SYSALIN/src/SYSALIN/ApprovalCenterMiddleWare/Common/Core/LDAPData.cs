@@ -86,7 +86,12 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
 
                 DirectorySearcher mysearcher = new DirectorySearcher(DE, userSearcher.Filter);
 
-                using (SearchResultCollection results = userSearcher.FindAll())
+                using (DE)
+                using (Searcher)
+                using (defaultDE)
+                using (userSearcher)
+                using (mysearcher)
+                using (SearchResultCollection results = mysearcher.FindAll())
                 {
 
                     if (results.Count > 0)
@@ -196,6 +201,8 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
                                 EmployeeDetainObj.PUName = sr.Properties["fentavio-puname"][0].ToString();
                             }
 
+                            //only the first matching user is read, so fields of different users are not mixed
+                            break;
                         }
                     }//if end
                 }
