@@ -64,17 +64,19 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
             try
             {
                 // Calls the Token Validation WEB API to check whether the token is valid or not.
-                WebClient webClient = new WebClient();
-                webClient.Headers["Content-type"] = "application/json; charset=utf-8";
-                string credentials = ConfigManager.Instance.AppConfig["USERNAME"] + ":" + ConfigManager.Instance.AppConfig["PASSWORD"];
-                // Encoding.Default is the system ANSI code page, so non-ASCII characters in the
-                // credentials depend on the server's locale.
-                credentials = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(credentials));
-                webClient.Headers.Add("Authorization", "Basic " + credentials);
-                // The token is serialized as a JSON string literal, so the body is the quoted
-                // token and not an object.
-                string serializedData = JsonConvert.SerializeObject(token);
-                result = JsonConvert.DeserializeObject<Dictionary<string, object>>(webClient.UploadString(ConfigManager.Instance.AppConfig["ISVALIDTOKEN"], "POST", serializedData));
+                using (WebClient webClient = new WebClient())
+                {
+                    webClient.Headers["Content-type"] = "application/json; charset=utf-8";
+                    string credentials = ConfigManager.Instance.AppConfig["USERNAME"] + ":" + ConfigManager.Instance.AppConfig["PASSWORD"];
+                    // Encoding.Default is the system ANSI code page, so non-ASCII characters in the
+                    // credentials depend on the server's locale.
+                    credentials = Convert.ToBase64String(System.Text.Encoding.Default.GetBytes(credentials));
+                    webClient.Headers.Add("Authorization", "Basic " + credentials);
+                    // The token is serialized as a JSON string literal, so the body is the quoted
+                    // token and not an object.
+                    string serializedData = JsonConvert.SerializeObject(token);
+                    result = JsonConvert.DeserializeObject<Dictionary<string, object>>(webClient.UploadString(ConfigManager.Instance.AppConfig["ISVALIDTOKEN"], "POST", serializedData));
+                }
 
                 // Calls the session management procedure to check app session status, unless the request is for session generation.
                 if (!sessionID.Equals("GenerateSession"))
@@ -473,9 +475,9 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
 
                                     JToken attributesToken = respDetail.Value<JToken>("Attributes");
 
-                                    AppControlData appControlData = new AppControlData();
                                     foreach (JToken attribute in attributesToken.Children().ToArray())
                                     {
+                                        AppControlData appControlData = new AppControlData();
                                         appControlData.RequestID = Convert.ToString(attribute.Value<int>("Request_ID"));
                                         List<ControlData> controlDataList = new List<ControlData>();
                                         JToken[] requestDataToken = attribute.Value<JToken>("RequestData").Children().ToArray();
@@ -505,9 +507,9 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                         }
 
                                         appControlData.RequestData = controlDataList;
+                                        lstControlData.Add(appControlData);
                                     }
 
-                                    lstControlData.Add(appControlData);
                                     empRequestData.Attributes = lstControlData;
                                 }
 
@@ -587,11 +589,10 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                         }
                                         else
                                         {
-                                            // Result starts at 1 and drops to 0 at the first
-                                            // DECISION of 0, where the loop stops. Entries read
-                                            // before that point keep Result 1. For example,
-                                            // decisions 1, 1, 0, 1 give two entries and an overall
-                                            // Result of 0.
+                                            // Result starts at 1 and drops to 0 at any DECISION
+                                            // of 0. Every request gets an entry with its own
+                                            // result. For example, decisions 1, 1, 0, 1 give four
+                                            // entries and an overall Result of 0.
                                             int result1 = 1;
                                             JToken[] subChildren2 = ((JToken)resDetail).Children().ToArray()[0].Children().ToArray();
                                             foreach (JToken resReqDecData in subChildren2)
@@ -599,14 +600,13 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                                 if (resReqDecData.Value<int>("DECISION").Equals(0))
                                                 {
                                                     result1 = 0;
-                                                    break;
                                                 }
 
                                                 decisionDataList.Add(
                                                     new DecisionData
                                                     {
                                                         RequestID = resReqDecData.Value<string>("RequestID"),
-                                                        Result = result1
+                                                        Result = resReqDecData.Value<int>("DECISION").Equals(0) ? 0 : 1
                                                     });
                                             }
 
@@ -742,17 +742,19 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
             try
             {
                 // Calls the application WEB API with the configured basic authentication.
-                WebClient webClient = new WebClient();
-                webClient.Headers["Content-type"] = "application/json; charset=utf-8";
-                // The config key is the numeric app id followed by "WebAPIAuth", e.g. app 7 gives
-                // "7WebAPIAuth". Its value is put after "Basic " as is, so it must already be
-                // Base64-encoded "user:password".
-                string credentials = Convert.ToString(appID) + "WebAPIAuth";
-                webClient.Headers.Add("Authorization", "Basic " + ConfigManager.Instance.AppConfig[credentials]);
-                // The body is built from the stored structure. If ConvertToJObject returns null,
-                // the serialized body is the JSON literal null.
-                string serializedData = JsonConvert.SerializeObject(this.ConvertToJObject(inPutStructure, inPutData));
-                response = webClient.UploadString(uri, "POST", serializedData);
+                using (WebClient webClient = new WebClient())
+                {
+                    webClient.Headers["Content-type"] = "application/json; charset=utf-8";
+                    // The config key is the numeric app id followed by "WebAPIAuth", e.g. app 7 gives
+                    // "7WebAPIAuth". Its value is put after "Basic " as is, so it must already be
+                    // Base64-encoded "user:password".
+                    string credentials = Convert.ToString(appID) + "WebAPIAuth";
+                    webClient.Headers.Add("Authorization", "Basic " + ConfigManager.Instance.AppConfig[credentials]);
+                    // The body is built from the stored structure. If ConvertToJObject returns null,
+                    // the serialized body is the JSON literal null.
+                    string serializedData = JsonConvert.SerializeObject(this.ConvertToJObject(inPutStructure, inPutData));
+                    response = webClient.UploadString(uri, "POST", serializedData);
+                }
             }
             catch (Exception e)
             {

@@ -159,9 +159,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Tests
             Assert.Equal(requestIDs, result.ResultData.Select(d => d.RequestID));
             Assert.Equal(before - 2, Convert.ToInt32(Applications("token-bjones")[0].RquestCount));
 
-            request.RequestIDs = requestIDs.Take(1).ToList();
+            // Decided already: each request is reported as not done, the later one as well.
             var again = (ApprovalResultData)bal.SubmitApprovalRequests(request).Tuple;
             Assert.Equal(0, again.Result);
+            Assert.Equal(requestIDs, again.ResultData.Select(d => d.RequestID));
+            Assert.Equal(new[] { 0, 0 }, again.ResultData.Select(d => d.Result));
         }
 
         [Fact]
