@@ -134,8 +134,8 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                 {
                     Dictionary<string, object> tokenResult = dal.IsValidToken(baseInfo.SessionID, baseInfo.Token);
                     // Both checks must pass: the token must be valid and the session state must
-                    // read exactly "Session Renewed". If either fails, nothing is set and the
-                    // response goes back with its default field values.
+                    // read exactly "Session Renewed". If either fails, the response carries
+                    // ErrorID 500.
                     if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && Convert.ToString("Session Renewed") == Convert.ToString(tokenResult["SessionManagement"]))
                     {
                         // The directory is searched on every call, using the service account from
@@ -158,6 +158,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                             response.ErrorID = 500;
                             response.Message = "Error Recived";
                         }
+                    }
+                    else
+                    {
+                        response.ErrorID = 500;
+                        response.Message = "Error Recived ";
                     }
                 }
             }
@@ -183,7 +188,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                 {
                     Dictionary<string, object> tokenResult = dal.IsValidToken(appBaseInfo.SessionID, appBaseInfo.Token);
                     // The validation rule matches GetApplicationDetails. If the check fails, the
-                    // response keeps its default values.
+                    // response carries ErrorID 500.
                     if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && Convert.ToString("Session Renewed") == Convert.ToString(tokenResult["SessionManagement"]))
                     {
                         var userDetails = LDAPBL.Instance.GetUserDetailsBySearch(new LDAPData(), ConfigManager.Instance.AppConfig["LDAPServerName"], ConfigManager.Instance.AppConfig["ServiceUserName"], ConfigManager.Instance.AppConfig["ServicePassword"], Convert.ToString(tokenResult["NTLoginID"]));
@@ -203,6 +208,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                             response.Tuple = null;
                             response.Token = null;
                         }
+                    }
+                    else
+                    {
+                        response.ErrorID = 500;
+                        response.Message = "Error Recived ";
                     }
                 }
             }
@@ -247,6 +257,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                             response.Token = null;
                         }
                     }
+                    else
+                    {
+                        response.ErrorID = 500;
+                        response.Message = "Error Recived ";
+                    }
                 }
             }
             catch (Exception ex)
@@ -289,6 +304,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                             response.Tuple = null;
                             response.Token = null;
                         }
+                    }
+                    else
+                    {
+                        response.ErrorID = 500;
+                        response.Message = "Error Recived ";
                     }
                 }
             }
@@ -334,6 +354,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                             response.Tuple = null;
                             response.Token = null;
                         }
+                    }
+                    else
+                    {
+                        response.ErrorID = 500;
+                        response.Message = "Error Recived ";
                     }
                 }
             }

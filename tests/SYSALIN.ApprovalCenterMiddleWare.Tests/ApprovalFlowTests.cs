@@ -171,11 +171,16 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Tests
         {
             var otherLogin = Login<BaseInfo>("token-asmith");
             otherLogin.Token = "token-bjones";
-            Assert.NotEqual("Successful", bal.GetApplicationDetails(otherLogin).Message);
+            ResponseData refused = bal.GetApplicationDetails(otherLogin);
+            Assert.NotEqual("Successful", refused.Message);
+            Assert.Equal(500, refused.ErrorID);
+            Assert.Equal(500, bal.GetUIConfiguration(new AppBaseInfo { SessionID = otherLogin.SessionID, Token = otherLogin.Token, AppID = AppID(1) }).ErrorID);
 
             var expired = Login<BaseInfo>("token-asmith");
             QueryScalar("UPDATE tblAC_Session SET LastActivity = LastActivity - INTERVAL 21 MINUTE WHERE ID = @ID", Convert.ToInt64(Decrypt(expired.SessionID)));
-            Assert.NotEqual("Successful", bal.GetApplicationDetails(expired).Message);
+            ResponseData timedOut = bal.GetApplicationDetails(expired);
+            Assert.NotEqual("Successful", timedOut.Message);
+            Assert.Equal(500, timedOut.ErrorID);
         }
     }
 }
