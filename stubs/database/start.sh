@@ -20,6 +20,6 @@ for i in $(seq 60); do
     sleep 1
 done
 sql -e "CREATE DATABASE ApprovalCenter; CREATE USER 'acm'@'127.0.0.1' IDENTIFIED BY 'acm-local'; GRANT ALL ON ApprovalCenter.* TO 'acm'@'127.0.0.1';"
-sql ApprovalCenter <"$here/../../003_SYSALINApprovalCenterMiddleWareD/src/Database/ApprovalCenter.sql"
+sql ApprovalCenter <"$here/../../src/SYSALIN.ApprovalCenterMiddleWare.DAL/Database/ApprovalCenter.sql"
 sql ApprovalCenter <"$here/seed.sql"
 echo "database: 127.0.0.1:$port"
