@@ -136,7 +136,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                     // Both checks must pass: the token must be valid and the session state must
                     // read exactly "Session Renewed". If either fails, the response carries
                     // ErrorID 500.
-                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && Convert.ToString("Session Renewed") == Convert.ToString(tokenResult["SessionManagement"]))
+                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && "Session Renewed" == Convert.ToString(tokenResult["SessionManagement"]))
                     {
                         // The directory is searched on every call, using the service account from
                         // configuration and the login the data layer stored for the token. If the
@@ -189,7 +189,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                     Dictionary<string, object> tokenResult = dal.IsValidToken(appBaseInfo.SessionID, appBaseInfo.Token);
                     // The validation rule matches GetApplicationDetails. If the check fails, the
                     // response carries ErrorID 500.
-                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && Convert.ToString("Session Renewed") == Convert.ToString(tokenResult["SessionManagement"]))
+                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && "Session Renewed" == Convert.ToString(tokenResult["SessionManagement"]))
                     {
                         var userDetails = LDAPBL.Instance.GetUserDetailsBySearch(new LDAPData(), ConfigManager.Instance.AppConfig["LDAPServerName"], ConfigManager.Instance.AppConfig["ServiceUserName"], ConfigManager.Instance.AppConfig["ServicePassword"], Convert.ToString(tokenResult["NTLoginID"]));
                         object uiConfig= dal.GetUIConfiguration(appBaseInfo.AppID, userDetails.GGID);
@@ -237,15 +237,15 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                 using (ACMiddlewareDAL dal = new ACMiddlewareDAL())
                 {
                     Dictionary<string, object> tokenResult = dal.IsValidToken(appBaseInfo.SessionID, appBaseInfo.Token);
-                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && Convert.ToString("Session Renewed") == Convert.ToString(tokenResult["SessionManagement"]))
+                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && "Session Renewed" == Convert.ToString(tokenResult["SessionManagement"]))
                     {
                         var userDetails = LDAPBL.Instance.GetUserDetailsBySearch(new LDAPData(), ConfigManager.Instance.AppConfig["LDAPServerName"], ConfigManager.Instance.AppConfig["ServiceUserName"], ConfigManager.Instance.AppConfig["ServicePassword"], Convert.ToString(tokenResult["NTLoginID"]));
                         // A null result counts as failure. Any non-null result, even an empty
                         // collection, is reported as success.
-                        object uiConfig = dal.GetApprovalRequests(appBaseInfo.AppID, userDetails.GGID);
-                        if (uiConfig != null)
+                        object approvalRequests = dal.GetApprovalRequests(appBaseInfo.AppID, userDetails.GGID);
+                        if (approvalRequests != null)
                         {
-                            response.Tuple = uiConfig;
+                            response.Tuple = approvalRequests;
                             response.ErrorID = 1;
                             response.Message = "Successful";
                         }
@@ -285,15 +285,15 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                 using (ACMiddlewareDAL dal = new ACMiddlewareDAL())
                 {
                     Dictionary<string, object> tokenResult = dal.IsValidToken(appDetailBaseInfo.SessionID, appDetailBaseInfo.Token);
-                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && Convert.ToString("Session Renewed") == Convert.ToString(tokenResult["SessionManagement"]))
+                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && "Session Renewed" == Convert.ToString(tokenResult["SessionManagement"]))
                     {
                         var userDetails = LDAPBL.Instance.GetUserDetailsBySearch(new LDAPData(), ConfigManager.Instance.AppConfig["LDAPServerName"], ConfigManager.Instance.AppConfig["ServiceUserName"], ConfigManager.Instance.AppConfig["ServicePassword"], Convert.ToString(tokenResult["NTLoginID"]));
                         // The request ID, application ID and the user's GGID together select the
                         // record.
-                        object uiConfig = dal.GetApprovalRequestDetails(appDetailBaseInfo.RequestID, appDetailBaseInfo.AppID, userDetails.GGID);
-                        if (uiConfig != null)
+                        object requestDetails = dal.GetApprovalRequestDetails(appDetailBaseInfo.RequestID, appDetailBaseInfo.AppID, userDetails.GGID);
+                        if (requestDetails != null)
                         {
-                            response.Tuple = uiConfig;
+                            response.Tuple = requestDetails;
                             response.ErrorID = 1;
                             response.Message = "Successful";
                         }
@@ -332,18 +332,18 @@ namespace SYSALIN.ApprovalCenterMiddleWare.BAL
                 using (ACMiddlewareDAL dal = new ACMiddlewareDAL())
                 {
                     Dictionary<string, object> tokenResult = dal.IsValidToken(submitAppDetailBaseInfo.SessionID, submitAppDetailBaseInfo.Token);
-                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && Convert.ToString("Session Renewed") == Convert.ToString(tokenResult["SessionManagement"]))
+                    if (Convert.ToBoolean(tokenResult["IsValidToken"]) == true && "Session Renewed" == Convert.ToString(tokenResult["SessionManagement"]))
                     {
                         var userDetails = LDAPBL.Instance.GetUserDetailsBySearch(new LDAPData(), ConfigManager.Instance.AppConfig["LDAPServerName"], ConfigManager.Instance.AppConfig["ServiceUserName"], ConfigManager.Instance.AppConfig["ServicePassword"], Convert.ToString(tokenResult["NTLoginID"]));
                         // The user's GGID comes from the directory, not from the request body, so
                         // the decision is recorded under the identity tied to the session.
-                        object uiConfig = dal.SubmitApprovalRequests(submitAppDetailBaseInfo.RequestIDs, submitAppDetailBaseInfo.AppID, userDetails.GGID, submitAppDetailBaseInfo.Decision);
-                        if (uiConfig != null)
+                        object approvalResult = dal.SubmitApprovalRequests(submitAppDetailBaseInfo.RequestIDs, submitAppDetailBaseInfo.AppID, userDetails.GGID, submitAppDetailBaseInfo.Decision);
+                        if (approvalResult != null)
                         {
                             // This method returns the token from validation on success, like
                             // GetApplicationDetails.
                             response.Token = Convert.ToString(tokenResult["Token"]);
-                            response.Tuple = uiConfig;
+                            response.Tuple = approvalResult;
                             response.ErrorID = 1;
                             response.Message = "Successful";
                         }
