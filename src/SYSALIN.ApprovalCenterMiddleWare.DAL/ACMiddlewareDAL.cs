@@ -285,7 +285,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                 string passCode = Cryptography.Instance.DecodeFromUTF32(ConfigManager.Instance.AppConfig["PassCode"]);
                 // appID arrives encrypted, and the config keys use the decrypted id as a prefix,
                 // e.g. 7 gives "7IsSelectAllRequired".
-                appID = Cryptography.Instance.OpenSSLDecrypt(Convert.ToString(appID), passCode);
+                appID = Cryptography.Instance.OpenSSLDecrypt(appID, passCode);
                 result = new JObject();
                 ((dynamic)result).Add("IsSelectAllRequired", Convert.ToBoolean(ConfigManager.Instance.AppConfig[appID + "IsSelectAllRequired"]));
                 ((dynamic)result).Add("IsGroupingRequired", Convert.ToBoolean(ConfigManager.Instance.AppConfig[appID + "IsGroupingRequired"]));
@@ -316,7 +316,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
             {
                 // Getting the decryption passcode from config file.
                 string passCode = Cryptography.Instance.DecodeFromUTF32(ConfigManager.Instance.AppConfig["PassCode"]);
-                appID = Cryptography.Instance.OpenSSLDecrypt(Convert.ToString(appID), passCode);
+                appID = Cryptography.Instance.OpenSSLDecrypt(appID, passCode);
 
                 DbCommand command = this.DefaultDB.GetStoredProcCommand("spAC_GetMethodDetails");
                 this.DefaultDB.AddInParameter(command, "@AppID", DbType.Int32, appID);
@@ -347,7 +347,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                 // The first Children() goes from the "result" property to its
                                 // value, and the second yields each element of that value. Each
                                 // element is one employee entry.
-                                JToken[] respData = ((JToken)(from JProperty x in response.Properties() where x.Name == "result" select x).First()).Children().Children().ToArray();
+                                JToken[] respData = (from JProperty x in response.Properties() where x.Name == "result" select x).First().Children().Children().ToArray();
                                 Dictionary<string, string> appControls = this.GetAppControls(appID);
                                 foreach (JToken respDetail in respData)
                                 {
@@ -441,7 +441,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
             {
                 // Getting the decryption passcode from config file.
                 string passCode = Cryptography.Instance.DecodeFromUTF32(ConfigManager.Instance.AppConfig["PassCode"]);
-                appID = Cryptography.Instance.OpenSSLDecrypt(Convert.ToString(appID), passCode);
+                appID = Cryptography.Instance.OpenSSLDecrypt(appID, passCode);
 
                 DbCommand command = this.DefaultDB.GetStoredProcCommand("spAC_GetMethodDetails");
                 this.DefaultDB.AddInParameter(command, "@AppID", DbType.Int32, appID);
@@ -464,7 +464,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                 // overwrites EmpEmailID and Attributes, so the values of the last
                                 // entry are returned.
                                 EmpRequestData empRequestData = new EmpRequestData();
-                                JToken[] respData = ((JToken)(from JProperty x in response.Properties() where x.Name == "result" select x).First()).Children().Children().ToArray();
+                                JToken[] respData = (from JProperty x in response.Properties() where x.Name == "result" select x).First().Children().Children().ToArray();
                                 Dictionary<string, string> appControls = this.GetAppControls(appID);
                                 foreach (JToken respDetail in respData)
                                 {
@@ -549,7 +549,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
             {
                 // Getting the decryption passcode from config file.
                 string passCode = Cryptography.Instance.DecodeFromUTF32(ConfigManager.Instance.AppConfig["PassCode"]);
-                appID = Cryptography.Instance.OpenSSLDecrypt(Convert.ToString(appID), passCode);
+                appID = Cryptography.Instance.OpenSSLDecrypt(appID, passCode);
 
                 DbCommand command = this.DefaultDB.GetStoredProcCommand("spAC_GetMethodDetails");
                 this.DefaultDB.AddInParameter(command, "@AppID", DbType.Int32, appID);
@@ -579,13 +579,13 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                 JProperty[] respData = (from JProperty x in response.Properties() where x.Name == "userdata" select x).ToArray();
                                 foreach (JProperty resData in respData)
                                 {
-                                    JToken[] subChildren1 = ((JToken)resData).Children().ToArray()[0].Children().ToArray();
+                                    JToken[] userDataProperties = resData.Children().ToArray()[0].Children().ToArray();
                                     List<DecisionData> decisionDataList = new List<DecisionData>();
-                                    foreach (JProperty resDetail in subChildren1)
+                                    foreach (JProperty resDetail in userDataProperties)
                                     {
                                         if (resDetail.Name == "GGID")
                                         {
-                                            approvalStatusData.GGID = ((JToken)resDetail).Children().ToArray()[0].Value<string>();
+                                            approvalStatusData.GGID = resDetail.Children().ToArray()[0].Value<string>();
                                         }
                                         else
                                         {
@@ -593,13 +593,13 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                             // of 0. Every request gets an entry with its own
                                             // result. For example, decisions 1, 1, 0, 1 give four
                                             // entries and an overall Result of 0.
-                                            int result1 = 1;
-                                            JToken[] subChildren2 = ((JToken)resDetail).Children().ToArray()[0].Children().ToArray();
-                                            foreach (JToken resReqDecData in subChildren2)
+                                            int decisionResult = 1;
+                                            JToken[] requestDecisions = resDetail.Children().ToArray()[0].Children().ToArray();
+                                            foreach (JToken resReqDecData in requestDecisions)
                                             {
                                                 if (resReqDecData.Value<int>("DECISION").Equals(0))
                                                 {
-                                                    result1 = 0;
+                                                    decisionResult = 0;
                                                 }
 
                                                 decisionDataList.Add(
@@ -613,7 +613,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                                             // Each decision property overwrites Result and
                                             // ResultData, so the last non-GGID property decides
                                             // the returned status.
-                                            approvalStatusData.Result = result1;
+                                            approvalStatusData.Result = decisionResult;
                                             approvalStatusData.ResultData = decisionDataList;
                                         }
                                     }
@@ -649,12 +649,11 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
             Dictionary<string, string> controls = new Dictionary<string, string>();
             try
             {
-                DataSet results = null;
                 DbCommand command = this.DefaultDB.GetStoredProcCommand("spAC_GetActiveControls");
                 // appID is the decrypted id in string form. It has to convert to Int32 when the
                 // command runs, or the catch returns null.
                 this.DefaultDB.AddInParameter(command, "@AppID", DbType.Int32, appID);
-                using (results = this.DefaultDB.ExecuteDataSet(command))
+                using (DataSet results = this.DefaultDB.ExecuteDataSet(command))
                 {
                     foreach (DataRow appControl in results.Tables[0].Rows)
                     {
@@ -748,8 +747,8 @@ namespace SYSALIN.ApprovalCenterMiddleWare.DAL
                     // The config key is the numeric app id followed by "WebAPIAuth", e.g. app 7 gives
                     // "7WebAPIAuth". Its value is put after "Basic " as is, so it must already be
                     // Base64-encoded "user:password".
-                    string credentials = Convert.ToString(appID) + "WebAPIAuth";
-                    webClient.Headers.Add("Authorization", "Basic " + ConfigManager.Instance.AppConfig[credentials]);
+                    string credentialsKey = Convert.ToString(appID) + "WebAPIAuth";
+                    webClient.Headers.Add("Authorization", "Basic " + ConfigManager.Instance.AppConfig[credentialsKey]);
                     // The body is built from the stored structure. If ConvertToJObject returns null,
                     // the serialized body is the JSON literal null.
                     string serializedData = JsonConvert.SerializeObject(this.ConvertToJObject(inPutStructure, inPutData));
