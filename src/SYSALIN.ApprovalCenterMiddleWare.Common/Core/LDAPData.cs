@@ -64,7 +64,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
 
         public EmployeeDetail GetUserDetailsBySearch(string serverName, string serviceUserName, string servicePWD, string searchString)
         {
-            EmployeeDetail EmployeeDetainObj = new EmployeeDetail();
+            EmployeeDetail EmployeeDetailObj = new EmployeeDetail();
             try
             {
                 DirectoryEntry DE = new DirectoryEntry(serverName, serviceUserName, servicePWD);
@@ -101,104 +101,104 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
                         {
                             if (sr.Properties.Contains("fentavio-entitylevel4"))
                             {
-                                EmployeeDetainObj.Account = sr.Properties["fentavio-entitylevel4"][0].ToString();
+                                EmployeeDetailObj.Account = sr.Properties["fentavio-entitylevel4"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-bucode"))
                             {
-                                EmployeeDetainObj.BUCode = sr.Properties["fentavio-bucode"][0].ToString();
+                                EmployeeDetailObj.BUCode = sr.Properties["fentavio-bucode"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-buname"))
                             {
-                                EmployeeDetainObj.BUName = sr.Properties["fentavio-buname"][0].ToString();
+                                EmployeeDetailObj.BUName = sr.Properties["fentavio-buname"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-businessunit"))
                             {
-                                EmployeeDetainObj.BusinessUnit = sr.Properties["fentavio-businessunit"][0].ToString();
+                                EmployeeDetailObj.BusinessUnit = sr.Properties["fentavio-businessunit"][0].ToString();
                             }
                             if (sr.Properties.Contains("msrtcsip-line"))
                             {
-                                EmployeeDetainObj.ContactNO = sr.Properties["msrtcsip-line"][0].ToString();
+                                EmployeeDetailObj.ContactNO = sr.Properties["msrtcsip-line"][0].ToString();
                             }
                             if (sr.Properties.Contains("mobile"))
                             {
-                                EmployeeDetainObj.Mobile = sr.Properties["mobile"][0].ToString();
+                                EmployeeDetailObj.Mobile = sr.Properties["mobile"][0].ToString();
                             }
                             if (sr.Properties.Contains("othertelephone"))
                             {
-                                EmployeeDetainObj.OtherContactNO = sr.Properties["othertelephone"][0].ToString();
+                                EmployeeDetailObj.OtherContactNO = sr.Properties["othertelephone"][0].ToString();
                             }
                             if (sr.Properties.Contains("co"))
                             {
-                                EmployeeDetainObj.Country = sr.Properties["co"][0].ToString();
+                                EmployeeDetailObj.Country = sr.Properties["co"][0].ToString();
                             }
                             if (sr.Properties.Contains("c"))
                             {
-                                EmployeeDetainObj.CountryCode = sr.Properties["c"][0].ToString();
+                                EmployeeDetailObj.CountryCode = sr.Properties["c"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-startdate"))
                             {
-                                EmployeeDetainObj.DateOfJoining = sr.Properties["fentavio-startdate"][0].ToString();
+                                EmployeeDetailObj.DateOfJoining = sr.Properties["fentavio-startdate"][0].ToString();
                             }
                             if (sr.Properties.Contains("department"))
                             {
-                                EmployeeDetainObj.Department = sr.Properties["department"][0].ToString();
+                                EmployeeDetailObj.Department = sr.Properties["department"][0].ToString();
                             }
                             if (sr.Properties.Contains("title"))
                             {
-                                EmployeeDetainObj.Designation = sr.Properties["title"][0].ToString();
+                                EmployeeDetailObj.Designation = sr.Properties["title"][0].ToString();
                             }
                             if (sr.Properties.Contains("mail"))
                             {
-                                EmployeeDetainObj.EmailID = sr.Properties["mail"][0].ToString();
+                                EmployeeDetailObj.EmailID = sr.Properties["mail"][0].ToString();
                             }
                             if (sr.Properties.Contains("employeenumber"))
                             {
-                                EmployeeDetainObj.EmployeeNumber = sr.Properties["employeenumber"][0].ToString();
+                                EmployeeDetailObj.EmployeeNumber = sr.Properties["employeenumber"][0].ToString();
                             }
                             if (sr.Properties.Contains("givenname"))
                             {
-                                EmployeeDetainObj.FirstName = sr.Properties["givenname"][0].ToString();
+                                EmployeeDetailObj.FirstName = sr.Properties["givenname"][0].ToString();
                             }
                             if (sr.Properties.Contains("displayname"))
                             {
-                                EmployeeDetainObj.FullName = sr.Properties["displayname"][0].ToString();
+                                EmployeeDetailObj.FullName = sr.Properties["displayname"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-gender"))
                             {
-                                EmployeeDetainObj.Gender = Convert.ToString(sr.Properties["fentavio-gender"][0]).Equals("GM") ? "Male" : "Female";
+                                EmployeeDetailObj.Gender = Convert.ToString(sr.Properties["fentavio-gender"][0]).Equals("GM") ? "Male" : "Female";
                             }
                             if (sr.Properties.Contains("fentavio-globalid"))
                             {
-                                EmployeeDetainObj.GGID = sr.Properties["fentavio-globalid"][0].ToString();
+                                EmployeeDetailObj.GGID = sr.Properties["fentavio-globalid"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-grade"))
                             {
-                                EmployeeDetainObj.Grade = sr.Properties["fentavio-grade"][0].ToString();
+                                EmployeeDetailObj.Grade = sr.Properties["fentavio-grade"][0].ToString();
                             }
                             if (sr.Properties.Contains("sn"))
                             {
-                                EmployeeDetainObj.LastName = sr.Properties["sn"][0].ToString();
+                                EmployeeDetailObj.LastName = sr.Properties["sn"][0].ToString();
                             }
                             if (sr.Properties.Contains("l"))
                             {
-                                EmployeeDetainObj.Location = sr.Properties["l"][0].ToString();
+                                EmployeeDetailObj.Location = sr.Properties["l"][0].ToString();
                             }
                             if (sr.Properties.Contains("manager"))
                             {
                                 string[] managerLogin = sr.Properties["manager"][0].ToString().Split(',');
-                                EmployeeDetainObj.ManagerNTLoginID = managerLogin[0].Replace("CN=", "");
+                                EmployeeDetailObj.ManagerNTLoginID = managerLogin[0].Replace("CN=", "");
                             }
                             if (sr.Properties.Contains("cn"))
                             {
-                                EmployeeDetainObj.NTLoginID = sr.Properties["cn"][0].ToString();
+                                EmployeeDetailObj.NTLoginID = sr.Properties["cn"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-pucode"))
                             {
-                                EmployeeDetainObj.PUCode = sr.Properties["fentavio-pucode"][0].ToString();
+                                EmployeeDetailObj.PUCode = sr.Properties["fentavio-pucode"][0].ToString();
                             }
                             if (sr.Properties.Contains("fentavio-puname"))
                             {
-                                EmployeeDetainObj.PUName = sr.Properties["fentavio-puname"][0].ToString();
+                                EmployeeDetailObj.PUName = sr.Properties["fentavio-puname"][0].ToString();
                             }
 
                             //only the first matching user is read, so fields of different users are not mixed
@@ -211,7 +211,7 @@ namespace SYSALIN.ApprovalCenterMiddleWare.Common.Core
             {
                 throw ex;
             }
-            return EmployeeDetainObj;
+            return EmployeeDetailObj;
         }
     }
 }
